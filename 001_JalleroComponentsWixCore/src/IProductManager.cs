@@ -1,0 +1,17 @@
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using NetFwTypeLib;
+using Jallero.Components.Wix.Core.InstallerConfig;
+
+namespace Jallero.Components.Wix.Core
+{
+    /// <summary>
+    /// Contract for running one bootstrapper action on the product.
+    /// </summary>
+    public interface IProductManager
+    {
+        void Install();
+        void Repair();
+        void Uninstall();
+        void Upgrade();
+    }
+}
