@@ -6,6 +6,8 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Jallero.Components.Wix.Core;
 using Jallero.Components.Wix.Light.ViewModels;
 
+[assembly: BootstrapperApplication(typeof(Jallero.Components.Wix.Light.Bootstrapper))]
+
 namespace Jallero.Components.Wix.Light
 {
     using Core = Jallero.Components.Wix.Core.Core;

@@ -38,7 +38,19 @@ namespace Jallero.Components.Wix.Core.InstallerConfig
 
 
         /// <summary>
-        /// Must run after each role's ResolvedParentRoles is set, or parent roles are not picked
+        /// Sets each role's ResolvedParentRoles to the config's roles named in its parent_roles.
+        /// </summary>
+        public static void ResolveParentRoles(this InstallerConfig config)
+        {
+            foreach (var role in config.Roles)
+            {
+                var parentNames = (role.ParentRoles ?? string.Empty).Split(Core.DefaultSplitters, System.StringSplitOptions.RemoveEmptyEntries);
+                role.ResolvedParentRoles = config.Roles.Where(r => parentNames.Contains(r.Name)).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Must run after ResolveParentRoles, or parent roles are not picked
         /// up.
         /// </summary>
         public static void Patch(this InstallerConfig config)

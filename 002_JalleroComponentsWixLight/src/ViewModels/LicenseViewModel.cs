@@ -21,7 +21,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
         {
             Title = SR.LicenseAgreementText;
             Subtitle = string.Format(SR.InstallLicenseTermsText, MainViewModel.ProductName);
-            NextPage = typeof(ProgressViewModel);
+            NextPage = MainViewModel.Bootstrapper.HasOptions ? typeof(OptionsViewModel) : typeof(ProgressViewModel);
             OpenPrivacyPolicy = new DelegateCommand(OpenBrowser);
         }
 
