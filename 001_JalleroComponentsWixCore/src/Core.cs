@@ -84,12 +84,12 @@ namespace Jallero.Components.Wix.Core
 
         public void WriteInfo(string message, params object[] args)
         {
-            Engine.Log(LogLevel.Standard, args.Length == 0 ? message : string.Format(message, args));
+            Write(LogLevel.Standard, message, args);
         }
 
         public void WriteError(string message, params object[] args)
         {
-            Engine.Log(LogLevel.Error, args.Length == 0 ? message : string.Format(message, args));
+            Write(LogLevel.Error, message, args);
         }
 
         public void Install()
@@ -142,6 +142,14 @@ namespace Jallero.Components.Wix.Core
             InstallData.IsBusy = true;
             Notify(new Progress { Message = message });
             Engine.Plan(action);
+        }
+
+        /// <summary>
+        /// Formats only when arguments are given, so a plain message may hold braces.
+        /// </summary>
+        private void Write(LogLevel level, string message, object[] args)
+        {
+            Engine.Log(level, args.Length == 0 ? message : string.Format(message, args));
         }
 
         private void Notify(Progress progress)

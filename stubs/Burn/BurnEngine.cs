@@ -171,8 +171,10 @@ namespace Burn
                         failure = package.FailCode;
                         if (failure != 0)
                             Application.OnError(ErrorType.ExePackage, package.Id, failure, string.Format("Package {0} failed with code {1}", package.Id, failure), 0, 0, new string[0], 0);
-                        restart = package.Restart ? ApplyRestart.RestartRequired : restart;
-                        Check(Application.OnExecutePackageComplete(package.Id, failure, package.Restart ? ApplyRestart.RestartRequired : ApplyRestart.None, 0));
+                        var packageRestart = package.Restart ? ApplyRestart.RestartRequired : ApplyRestart.None;
+                        if (package.Restart)
+                            restart = packageRestart;
+                        Check(Application.OnExecutePackageComplete(package.Id, failure, packageRestart, 0));
                         if (failure == 0)
                             package.State = package.Execute == ActionState.Uninstall ? PackageState.Absent : PackageState.Present;
                         Log(LogLevel.Standard, string.Format("Burn: package {0} is {1}", package.Id, package.State));
@@ -217,7 +219,10 @@ namespace Burn
             else if (long.TryParse(condition, out number))
                 pf = number != 0;
             else
-                pf = !string.IsNullOrEmpty(Variable(condition)) && Variable(condition) != "0";
+            {
+                var value = Variable(condition);
+                pf = !string.IsNullOrEmpty(value) && value != "0";
+            }
         }
 
         public int GetVariableString(string wzVariable, IntPtr wzValue, ref int pcchValue)

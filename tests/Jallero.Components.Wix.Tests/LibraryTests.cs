@@ -29,7 +29,10 @@ namespace Jallero.Components.Wix.Tests
   </Packages>
 </Prm30Installer>";
 
-        private static BurnEngine Started(params string[] args)
+        /// <summary>
+        /// The bootstrapper as /help leaves it: Core.Current and the engine exist, nothing detected.
+        /// </summary>
+        internal static BurnEngine Started(params string[] args)
         {
             var burn = new BurnEngine(new[] { "/help" }.Concat(args).ToArray());
             burn.Run();

@@ -36,13 +36,6 @@ namespace Jallero.Components.Wix.Tests
             public FinishViewModel Finish => FinishViewModel;
         }
 
-        private static BurnEngine Started(string args)
-        {
-            var burn = new BurnEngine(("/help " + args).Trim().Split(' '));
-            burn.Run();
-            return burn;
-        }
-
         [Theory]
         [InlineData("-package Core -related 0.9.0.0", InstallationMode.Install, InstallationMode.Upgrade, typeof(LicenseViewModel))]
         [InlineData("-package Core", InstallationMode.Install, InstallationMode.Install, typeof(LicenseViewModel))]
@@ -50,7 +43,7 @@ namespace Jallero.Components.Wix.Tests
         [InlineData("-package Core=present", InstallationMode.Uninstall, InstallationMode.Uninstall, typeof(ProgressViewModel))]
         public void WelcomePageChoosesTheModeFromDetection(string args, InstallationMode start, InstallationMode mode, Type next)
         {
-            var burn = Started(args);
+            var burn = LibraryTests.Started(args.Split(' '));
             var application = (BootstrapperBase)burn.Application;
             var detected = new ManualResetEventSlim();
             application.DetectComplete += (s, e) => detected.Set();
@@ -69,7 +62,7 @@ namespace Jallero.Components.Wix.Tests
         [Fact]
         public void LicencePageBlocksNextUntilAccepted()
         {
-            var licence = new Wizard(Started("")).License;
+            var licence = new Wizard(LibraryTests.Started()).License;
             Assert.False(licence.CanGoNext());
             licence.IsAccepted = true;
             Assert.True(licence.CanGoNext());
@@ -79,7 +72,7 @@ namespace Jallero.Components.Wix.Tests
         [Fact]
         public void OptionsPageWritesTheOptionsBackToTheirVariables()
         {
-            var burn = Started("createshortcut=1 createvariable=0");
+            var burn = LibraryTests.Started("createshortcut=1", "createvariable=0");
             Core.Current.BuildOptionsList();
             var options = new Wizard(burn).Options;
             options.BuildList();
@@ -96,7 +89,7 @@ namespace Jallero.Components.Wix.Tests
         [Fact]
         public void ProgressPageRunsTheActionAndGoesOnToTheFinishPage()
         {
-            var burn = Started("-package Core");
+            var burn = LibraryTests.Started("-package", "Core");
             var wizard = new Wizard(burn);
             var finished = new ManualResetEventSlim();
             wizard.PropertyChanged += (s, e) => { if (wizard.CurrentPage == wizard.Finish) finished.Set(); };
@@ -123,7 +116,7 @@ namespace Jallero.Components.Wix.Tests
         [Fact]
         public void FinishPageTextFollowsTheModeAndShowsAnInstallError()
         {
-            var wizard = new Wizard(Started(""));
+            var wizard = new Wizard(LibraryTests.Started());
             wizard.InstallationMode = InstallationMode.Uninstall;
             Assert.Equal(SR.UninstallCompleteText, wizard.Finish.Title);
             wizard.InstallationMode = InstallationMode.Cancel;
@@ -140,12 +133,12 @@ namespace Jallero.Components.Wix.Tests
         [Fact]
         public void WindowSizeAndBannerComeFromTheirVariablesOnlyWhenTheirConditionsHold()
         {
-            var plain = new Wizard(Started("width=800"));
+            var plain = new Wizard(LibraryTests.Started("width=800"));
             Assert.Equal(620, plain.Width);
             Assert.False(plain.Progress.Advertise.ShowAds);
             Assert.Null(plain.Progress.Advertise.Banner);
 
-            var sized = new Wizard(Started("setwindowcondition=big big=1 width=800 showadscondition=ads ads=1"));
+            var sized = new Wizard(LibraryTests.Started("setwindowcondition=big", "big=1", "width=800", "showadscondition=ads", "ads=1"));
             Assert.Equal(800, sized.Width);
             Assert.Equal(400, sized.Height);
             Assert.True(sized.Progress.Advertise.ShowAds);
