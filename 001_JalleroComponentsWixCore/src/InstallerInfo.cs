@@ -53,8 +53,8 @@ namespace Jallero.Components.Wix.Core
         }
 
         /// <summary>
-        /// Derived and never stored, so it raises no event of its own. The IsInstalled and
-        /// IsFinished setters raise CanInstall for it.
+        /// Derived and never stored, so it raises no event of its own. The IsInstalled, IsUpgradable
+        /// and IsFinished setters raise CanInstall for it.
         /// </summary>
         public bool CanInstall
         {
@@ -78,7 +78,7 @@ namespace Jallero.Components.Wix.Core
             set
             {
                 this.isUpgradable = value;
-                OnPropertyChanged("IsUpgradable");
+                this.OnPropertiesChanged("IsUpgradable", "CanInstall", "CanUninstall");
             }
         }
 
@@ -109,7 +109,7 @@ namespace Jallero.Components.Wix.Core
             set
             {
                 this.hasInstalledMSIPackages = value;
-                this.OnPropertiesChanged("HasInstalledMSIPackages");
+                this.OnPropertiesChanged("HasInstalledMSIPackages", "CanUninstall");
             }
         }
 

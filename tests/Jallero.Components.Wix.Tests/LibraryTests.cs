@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Burn;
 using Jallero.Components.Wix.Core;
 using Jallero.Components.Wix.Core.InstallerConfig;
@@ -75,11 +76,16 @@ namespace Jallero.Components.Wix.Tests
         }
 
         [Fact]
-        public void InstallerInfoFinishingOverridesTheOtherStatesAndNotifiesTheirDependents()
+        public void InstallerInfoNotifiesDerivedStatesAndFinishingOverridesThem()
         {
-            var info = new InstallerInfo { IsUpgradable = true, HasInstalledMSIPackages = true };
+            var info = new InstallerInfo();
             var changed = new List<string>();
             info.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            info.HasInstalledMSIPackages = true;
+            info.IsUpgradable = true;
+            Assert.Equal(new[] { "HasInstalledMSIPackages", "CanUninstall", "IsUpgradable", "CanInstall", "CanUninstall" }, changed);
+            changed.Clear();
 
             info.IsFinished = true;
 
@@ -87,6 +93,17 @@ namespace Jallero.Components.Wix.Tests
             Assert.False(info.CanInstall);
             Assert.False(info.CanUninstall);
             Assert.Equal(new[] { "IsFinished", "CanInstall", "CanUninstall", "IsUpgradable", "IsDowngradable", "IsVisibleUninstall" }, changed);
+        }
+
+        [Fact]
+        public void FirewallInterfacesKeepTheTypeLibraryVtableSlots()
+        {
+            // Embedded interop types are not imported by other assemblies, so they are looked up.
+            // IDispatch's seven slots come first; each property accessor takes one more.
+            Func<string, Type> firewall = name => typeof(InstallerInfo).Assembly.GetType("NetFwTypeLib." + name);
+            Assert.Equal(8, Marshal.GetComSlotForMethodInfo(firewall("INetFwAuthorizedApplications").GetMethod("Add")));
+            Assert.Equal(17, Marshal.GetComSlotForMethodInfo(firewall("INetFwAuthorizedApplication").GetProperty("Enabled").GetMethod));
+            Assert.Equal(20, Marshal.GetComSlotForMethodInfo(firewall("INetFwProfile").GetProperty("AuthorizedApplications").GetMethod));
         }
 
         [Fact]

@@ -19,8 +19,7 @@ namespace NetFwTypeLib
     }
 
     /// <summary>
-    /// Scope of an authorized application; CUSTOM relies on an address list that these interfaces
-    /// do not expose.
+    /// Scope of an authorized application; CUSTOM relies on the application's RemoteAddresses list.
     /// </summary>
     [TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_SCOPE_")]
     public enum NET_FW_SCOPE_ : int
@@ -31,9 +30,18 @@ namespace NetFwTypeLib
         NET_FW_SCOPE_MAX = 3,
     }
 
+    [TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_PROFILE_TYPE_")]
+    public enum NET_FW_PROFILE_TYPE_ : int
+    {
+        NET_FW_PROFILE_DOMAIN = 0,
+        NET_FW_PROFILE_STANDARD = 1,
+        NET_FW_PROFILE_CURRENT = 2,
+        NET_FW_PROFILE_TYPE_MAX = 3,
+    }
+
     /// <summary>
-    /// Partial COM view; every DispId must match the type library, and gaps such as DispId 5 are
-    /// left out on purpose.
+    /// Partial COM view; every DispId must match the type library, and each member up to the last
+    /// one used is declared in its order, since each takes its vtable slot.
     /// </summary>
     [ComImport]
     [Guid("B5E64FFA-C2C5-444E-A301-FB5E00018050")]
@@ -51,6 +59,8 @@ namespace NetFwTypeLib
         NetFwTypeLib.NET_FW_IP_VERSION_ IpVersion { [MethodImpl(MethodImplOptions.InternalCall)][DispId(3)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(3)][param: In]set; }
         [DispId(4)]
         NetFwTypeLib.NET_FW_SCOPE_ Scope { [MethodImpl(MethodImplOptions.InternalCall)][DispId(4)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(4)][param: In]set; }
+        [DispId(5)]
+        string RemoteAddresses { [MethodImpl(MethodImplOptions.InternalCall)][DispId(5)][return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(5)][param: In][param: MarshalAs(UnmanagedType.BStr)]set; }
         [DispId(6)]
         bool Enabled { [MethodImpl(MethodImplOptions.InternalCall)][DispId(6)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(6)][param: In]set; }
     }
@@ -63,6 +73,8 @@ namespace NetFwTypeLib
     [TypeIdentifier]
     public interface INetFwAuthorizedApplications : System.Collections.IEnumerable
     {
+        [DispId(1)]
+        int Count { [MethodImpl(MethodImplOptions.InternalCall)][DispId(1)]get; }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(2)]
         void Add([In] [MarshalAs(UnmanagedType.Interface)] NetFwTypeLib.INetFwAuthorizedApplication app);
@@ -98,9 +110,27 @@ namespace NetFwTypeLib
     public interface INetFwProfile
     {
         /// <summary>
-        /// Only DispId 10 is declared; the other profile members are not accessible through this
-        /// interface.
+        /// DispIds 1 to 9 are declared so that AuthorizedApplications keeps its vtable slot; the
+        /// settings objects among them are left untyped.
         /// </summary>
+        [DispId(1)]
+        NetFwTypeLib.NET_FW_PROFILE_TYPE_ Type { [MethodImpl(MethodImplOptions.InternalCall)][DispId(1)]get; }
+        [DispId(2)]
+        bool FirewallEnabled { [MethodImpl(MethodImplOptions.InternalCall)][DispId(2)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(2)][param: In]set; }
+        [DispId(3)]
+        bool ExceptionsNotAllowed { [MethodImpl(MethodImplOptions.InternalCall)][DispId(3)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(3)][param: In]set; }
+        [DispId(4)]
+        bool NotificationsDisabled { [MethodImpl(MethodImplOptions.InternalCall)][DispId(4)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(4)][param: In]set; }
+        [DispId(5)]
+        bool UnicastResponsesToMulticastBroadcastDisabled { [MethodImpl(MethodImplOptions.InternalCall)][DispId(5)]get; [MethodImpl(MethodImplOptions.InternalCall)][DispId(5)][param: In]set; }
+        [DispId(6)]
+        object RemoteAdminSettings { [MethodImpl(MethodImplOptions.InternalCall)][DispId(6)][return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(7)]
+        object IcmpSettings { [MethodImpl(MethodImplOptions.InternalCall)][DispId(7)][return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(8)]
+        object GloballyOpenPorts { [MethodImpl(MethodImplOptions.InternalCall)][DispId(8)][return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(9)]
+        object Services { [MethodImpl(MethodImplOptions.InternalCall)][DispId(9)][return: MarshalAs(UnmanagedType.Interface)] get; }
         [DispId(10)]
         NetFwTypeLib.INetFwAuthorizedApplications AuthorizedApplications { [MethodImpl(MethodImplOptions.InternalCall)][DispId(10)][return: MarshalAs(UnmanagedType.Interface)] get; }
     }
