@@ -15,7 +15,7 @@ namespace Jallero.Components.Wix.Core
         /// Contains is checked first so an absent variable yields defaultValue instead of going to
         /// the indexer.
         /// </summary>
-        public static T GetValueOrDefault<T>(this Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Engine.Variables<T> variables, string name, T defaultValue = default(T))
+        public static T GetValueOrDefault<T>(this Engine.Variables<T> variables, string name, T defaultValue = default(T))
         {
             if (variables.Contains(name))
                 return variables[name];

@@ -1,7 +1,3 @@
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using NetFwTypeLib;
-using Jallero.Components.Wix.Core.InstallerConfig;
-
 namespace Jallero.Components.Wix.Core
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Jallero.Components.Wix.Core.InstallerConfig;
 
 namespace Jallero.Components.Wix.Core.InstallerConfig
 {
@@ -32,7 +31,6 @@ namespace Jallero.Components.Wix.Core.InstallerConfig
             using (var sw = new StreamWriter(filePath))
             {
                 serializer.Serialize(sw, config);
-                sw.Close();
             }
         }
 
@@ -77,8 +75,7 @@ namespace Jallero.Components.Wix.Core.InstallerConfig
                         // dropped silently.
                         var packageRoleNames = package.Roles.Split(Core.DefaultSplitters, System.StringSplitOptions.RemoveEmptyEntries).ToList();
                         var appliedRoles = config.Roles.Where(r => packageRoleNames.Contains(r.Name)).ToList();
-                        // Iterates a copy because appliedRoles is reassigned inside the loop.
-                        foreach (Role packageRole in appliedRoles.ToList())
+                        foreach (Role packageRole in appliedRoles)
                         {
                             if (packageRole.ResolvedParentRoles != null)
                             {
@@ -105,11 +102,10 @@ namespace Jallero.Components.Wix.Core.InstallerConfig
             // Runs after the package loop, because it reads AppliedRoles.
             foreach (var role in config.Roles)
             {
-                var r = role;
                 // A package also belongs to a role when it applies to any of that role's parents.
                 role.Packages = config.Packages.Where(p => p.AppliedRoles != null && 
-                    (p.AppliedRoles.Contains(r) || 
-                    (r != null && r.ResolvedParentRoles != null && p.AppliedRoles.Intersect(r.ResolvedParentRoles).Any()))).ToList();
+                    (p.AppliedRoles.Contains(role) || 
+                    (role != null && role.ResolvedParentRoles != null && p.AppliedRoles.Intersect(role.ResolvedParentRoles).Any()))).ToList();
             }
             Core.Current.WriteInfo("Patching installer config finished");
         }
