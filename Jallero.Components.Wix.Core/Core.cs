@@ -11,7 +11,7 @@ namespace Jallero.Components.Wix.Core
     /// <summary>
     /// Drives detect, plan and apply for the UI (Core.Current). Its PropertyChanged also carries the
     /// events the screens switch on: OptionsList, ConflictedVersionDetected, NoMsiPackages,
-    /// CancelInstall and PackageRequirsRestart.
+    /// CancelInstall and PackageRequiresRestart.
     /// </summary>
     public class Core : NotifyPropertyChanged, IProductManager, IObservable<Progress>
     {
@@ -266,7 +266,7 @@ namespace Jallero.Components.Wix.Core
             {
                 WriteInfo("Package {0} requires a restart", e.PackageId);
                 PackageRequiresRestart = e.PackageId;
-                OnPropertyChanged("PackageRequirsRestart");
+                OnPropertyChanged("PackageRequiresRestart");
             }
         }
 

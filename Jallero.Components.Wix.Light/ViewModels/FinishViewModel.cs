@@ -14,7 +14,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
     public class FinishViewModel : ViewModelBase
     {
         private Exception installException;
-        private string lowerVersionError;
+        private string errorMessage;
         private string linkText;
         private const int MaxLinkTextLength = 70;
 
@@ -65,9 +65,9 @@ namespace Jallero.Components.Wix.Light.ViewModels
                 // message.
                 if (IsErrorVisible)
                 {
-                    return string.IsNullOrEmpty(lowerVersionError)
+                    return string.IsNullOrEmpty(errorMessage)
                         ? string.Format(SR.UnableToConfigureFormat, Environment.NewLine, installException.Message)
-                        : lowerVersionError;
+                        : errorMessage;
                 }
 
                 return string.Empty;
@@ -76,7 +76,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
             // earlier ones.
             set
             {
-                lowerVersionError += string.IsNullOrEmpty(lowerVersionError)
+                errorMessage += string.IsNullOrEmpty(errorMessage)
                     ? value
                     : Environment.NewLine + value;
             }
@@ -100,7 +100,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
 
         public bool IsErrorVisible
         {
-            get { return (installException != null || lowerVersionError != null); }
+            get { return (installException != null || errorMessage != null); }
         }
 
 

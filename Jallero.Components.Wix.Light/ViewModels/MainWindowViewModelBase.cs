@@ -64,7 +64,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
             Core.Current.PropertyChanged += CorePropertyChangedProcess;
 
             // Window size is read here, in the constructor, before the window is created.
-            InitializePropperties(Bootstrapper.Engine);
+            InitializeProperties(Bootstrapper.Engine);
         }
 
         public ViewModelBase CurrentPage
@@ -204,7 +204,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
                     FinishViewModel.LinkUri = Core.Current.InstallData.LinkMessage;
                     CurrentPage = FinishViewModel;
                     break;
-                case "PackageRequirsRestart":
+                case "PackageRequiresRestart":
                     // The answer defaults to No. Declining records the pending restart as an error
                     // text for the finish page.
                     if (MessageBox.Show(
@@ -361,7 +361,7 @@ namespace Jallero.Components.Wix.Light.ViewModels
         protected internal abstract void Initialize();
 
 
-        private void InitializePropperties(Engine engine)
+        private void InitializeProperties(Engine engine)
         {
             // Width and height come from the numeric variables only when "setwindowcondition"
             // holds; otherwise, or when a variable is missing, the size is 620 by 400.
